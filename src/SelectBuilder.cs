@@ -102,9 +102,7 @@ namespace QWPlatform.SqliteDataAccess.Builders
         /// <returns></returns>
         public ISelectBuilder Where(string column)
         {
-            // Checked against the selected columns, not existing conditions, so a condition string
-            // identical to a selected column name is dropped silently.
-            if (!queryColumns.Contains(column))
+            if (!queryAndWhere.Contains(column))
             {
                 queryAndWhere.Add(column);
             }
@@ -561,9 +559,9 @@ namespace QWPlatform.SqliteDataAccess.Builders
         /// </summary>
         public void Dispose()
         {
-            // tables and queryAndWhere are not cleared here, so they carry over into the next
-            // query on this instance.
+            tables.Clear();
             queryColumns.Clear();
+            queryAndWhere.Clear();
             where.Clear();
             parameters.Clear();
             queryOrWhere.Clear();

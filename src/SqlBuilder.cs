@@ -10,7 +10,7 @@ namespace QWPlatform.SqliteDataAccess.Builders
 {
     /// <summary>
     /// Chainable builder over raw SQL text; every terminal call (Select, Select&lt;T&gt;, Execute,
-    /// Exists) clears the text, parameters and paging in finally, so one instance serves one
+    /// Exists, DataReader) clears the text, parameters and paging in finally, so one instance serves one
     /// statement at a time.
     /// </summary>
     public class SqlBuilder : BuilderBase, ISqlBuilder
@@ -181,10 +181,9 @@ namespace QWPlatform.SqliteDataAccess.Builders
 
             if (bpaging)
             {
-                // The page clause is appended to sqlText itself, so the count query below wraps
-                // SQL that already holds the page limit.
-                sqlText += String.Format(SELECT_TEXT_PAGE, pageSize, start_row);
+                // The count query wraps sqlText before the page clause is appended to it.
                 Totalsql = string.Format(PAGESQLTOTAL, sqlText);
+                sqlText += String.Format(SELECT_TEXT_PAGE, pageSize, start_row);
             }
 
             try
@@ -378,9 +377,16 @@ namespace QWPlatform.SqliteDataAccess.Builders
                 _page_total = SelectScalr(Totalsql, paras);
             }
 
-            // Runs sqlText, which includes the page clause when paging is set; this method never
-            // calls Dispose, so builder state stays set afterwards.
-            return SQLiteHelper.ExecuteReader(sqliteProvider.DBConnectionString, sqlText, paras);
+            // Runs sqlText, which includes the page clause when paging is set; the builder is reset
+            // once the reader is open.
+            try
+            {
+                return SQLiteHelper.ExecuteReader(sqliteProvider.DBConnectionString, sqlText, paras);
+            }
+            finally
+            {
+                Dispose();
+            }
         }
 
 
