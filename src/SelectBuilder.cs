@@ -253,10 +253,11 @@ namespace QWPlatform.SqliteDataAccess.Builders
             // The flag is cleared by Dispose inside Select(bool, int), so it covers this call
             // only.
             UseTotalPageCount = true;
+            Boolean bpaging = pageSize > 0 && startPage > 0;
 
             DataTable dataTable = Select(false, 0);
-            // Without paging no count runs and total keeps the previous _page_total.
-            total = _page_total;
+            // Without paging no count runs, so total is the number of rows returned.
+            total = bpaging ? _page_total : dataTable.Rows.Count;
             return dataTable;
         }
 
@@ -488,11 +489,10 @@ namespace QWPlatform.SqliteDataAccess.Builders
 
             if (startPage > 0 && pageSize > 0)
             {
-                // A bare * is qualified with the table list when paging; with several tables this
-                // yields "a,b.* " and only the last is qualified.
+                // A bare * is qualified with each table when paging, e.g. "a.*,b.* ".
                 if (sqlQueryColumns == "*")
                 {
-                    sqlQueryColumns = sqlTable + ".* ";
+                    sqlQueryColumns = tables.ToList().ToSplitString(".*,", "") + ".* ";
                 }
             }
 

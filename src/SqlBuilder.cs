@@ -146,10 +146,10 @@ namespace QWPlatform.SqliteDataAccess.Builders
             // The flag is reset by Dispose in the finally of Select(bool, int), so it applies to
             // this one call only.
             UseTotalPageCount = true;
+            Boolean bpaging = startPage > 0 && pageSize > 0;
             DataTable dt = Select(false, 0);
-            // Without paging no count query runs, so total keeps whatever _page_total held from an
-            // earlier call.
-            total = _page_total;
+            // Without paging no count query runs, so total is the number of rows returned.
+            total = bpaging ? _page_total : (dt == null ? 0 : dt.Rows.Count);
             return dt;
         }
 
@@ -325,13 +325,13 @@ namespace QWPlatform.SqliteDataAccess.Builders
             try
             {
                 conn.Open();
-                SQLiteCommand cmd = new SQLiteCommand(conn);
+                using SQLiteCommand cmd = new SQLiteCommand(conn);
 
-                IDataReader dr = SQLiteHelper.ExecuteReader(cmd, sqlText, paras);
+                using IDataReader dr = SQLiteHelper.ExecuteReader(cmd, sqlText, paras);
                 if (dr != null && dr.Read())
                 {
-                    // The reader is closed only when a row was found; the connection close in
-                    // finally covers both paths.
+                    // The reader and command are disposed on both paths; the connection close in
+                    // finally covers both paths too.
                     dr.Close();
                     return true;
                 }
@@ -465,8 +465,8 @@ namespace QWPlatform.SqliteDataAccess.Builders
             {
                 // Mutates sqlText, so calling this twice without Dispose appends the page clause
                 // twice.
-                sqlText += String.Format(SELECT_TEXT_PAGE, pageSize, start_row);
                 totalSql = String.Format(PAGESQLTOTAL, sqlText);
+                sqlText += String.Format(SELECT_TEXT_PAGE, pageSize, start_row);
             }
             else
             {

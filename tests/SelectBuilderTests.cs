@@ -39,6 +39,11 @@ namespace QWPlatform.SqliteDataAccess.Tests
             Assert.Equal(3, total);
             Assert.Equal(1, page.Rows.Count);
             Assert.Equal(7L, page.Rows[0]["ID"]);
+
+            new SqlBuilder(conStr).SqlText("CREATE TABLE roles AS SELECT 'admin' AS ROLE").Execute();
+            DataTable joined = select.From("users").From("roles").Columns("*").OrderBy("ID").Paging(1, 2).Select();
+            Assert.Equal(5, joined.Columns.Count);
+            Assert.Equal(2, joined.Rows.Count);
         }
 
         [Fact]

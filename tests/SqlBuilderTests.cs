@@ -39,6 +39,10 @@ namespace QWPlatform.SqliteDataAccess.Tests
             Assert.Equal(7, total);
             Assert.Equal(1, page.Rows.Count);
             Assert.Equal(7L, page.Rows[0]["ID"]);
+
+            // Without paging the total is the number of rows returned.
+            sql.SqlText("SELECT * FROM users WHERE ACTIVE=1").Select(out total);
+            Assert.Equal(4, total);
         }
 
         [Fact]
