@@ -221,8 +221,6 @@ namespace QWPlatform.SqliteDataAccess.Builders
         {
             SQLiteParameter[] paras = GetSelectParameters();
 
-            int hash_code = paras.GetHashCode();
-
             try
             {
                 // Both null and DBNull map to default(T), so a NULL column and an empty result
@@ -316,8 +314,6 @@ namespace QWPlatform.SqliteDataAccess.Builders
         public Boolean Exists()
         {
             SQLiteParameter[] paras = GetSelectParameters();
-
-            int hash_code = paras.GetHashCode();
 
             // A dedicated connection is opened so it can be closed in finally once the first row
             // is checked.
