@@ -98,8 +98,7 @@ namespace QWPlatform.SqliteDataAccess.Builders
                         throw new Exception("转换SQLite事务错误");
                     }
 
-                    Int32 o = SQLiteHelper.ExecuteNonQuery(sqliteTrans, strsql, paras);
-                    return o;
+                    return SQLiteHelper.ExecuteNonQuery(sqliteTrans, strsql, paras);
                 }
             }
             catch (Exception exc)

@@ -80,9 +80,9 @@ namespace QWPlatform.SqliteDataAccess.Builders
             // @parameter.
             String strColumns = columns.Keys.ToList().ToSplitString(",", "");
             // Example: columns ID and NAME give "ID,NAME" here and "@ID,@NAME" as values.
-            String strVs = columns.Keys.ToList().ToSplitString(",", "@");
+            String strValues = columns.Keys.ToList().ToSplitString(",", "@");
 
-            String strsql = String.Format(INSERT_TEXT, tableName, strColumns, strVs);
+            String strsql = String.Format(INSERT_TEXT, tableName, strColumns, strValues);
 
             SQLiteParameter[] paras = GetCUDParameters();
 
@@ -103,8 +103,7 @@ namespace QWPlatform.SqliteDataAccess.Builders
                         throw new Exception("转换SQLite事务错误");
                     }
 
-                    Int32 o = SQLiteHelper.ExecuteNonQuery(sqliteTrans, strsql, paras);
-                    return o;
+                    return SQLiteHelper.ExecuteNonQuery(sqliteTrans, strsql, paras);
                 }
 
 
