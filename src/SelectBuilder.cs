@@ -318,14 +318,13 @@ namespace QWPlatform.SqliteDataAccess.Builders
             {
                 try
                 {
-                    Type tof = o.GetType();
-                    Type totype = typeof(T);
-                    if (!tof.Equals(totype))
+                    Type valueType = o.GetType();
+                    Type targetType = typeof(T);
+                    if (!valueType.Equals(targetType))
                     {
                         // Needed because SQLite hands back Int64 for integers; asking for Int32
                         // converts rather than casts.
-                        Object obj = Convert.ChangeType(o, totype);
-                        return (T)obj;
+                        return (T)Convert.ChangeType(o, targetType);
                     }
                     else
                     {

@@ -228,15 +228,14 @@ namespace QWPlatform.SqliteDataAccess.Builders
                 object o = SQLiteHelper.ExecuteScalar(sqliteProvider.DBConnectionString, sqlText, paras);
                 if (o != null && o != DBNull.Value)
                 {
-                    Type type1 = o.GetType();
-                    Type type2 = typeof(T);
+                    Type valueType = o.GetType();
+                    Type targetType = typeof(T);
 
-                    if (!type1.Equals(type2))
+                    if (!valueType.Equals(targetType))
                     {
                         // Convert.ChangeType is needed because SQLite returns its own types, e.g.
                         // Int64 for integers; asking for Int32 converts rather than casts.
-                        Object obj = Convert.ChangeType(o, type2);
-                        return (T)obj;
+                        return (T)Convert.ChangeType(o, targetType);
                     }
                     return (T)o;
                 }
